@@ -173,4 +173,151 @@ namespace AlvaRen.Config
         }
     }
 
+    /// <summary>
+    /// Event log and daily file log settings; Tracing adds the Entering/Leaving entries.
+    /// </summary>
+    public class LogSettings : System.Configuration.ConfigurationElement
+    {
+        [System.Configuration.ConfigurationProperty("Source", DefaultValue = "AlvaRen", IsRequired = false)]
+        public string Source
+        {
+            get { return (string)this["Source"]; }
+            set { this["Source"] = value; }
+        }
+
+        [System.Configuration.ConfigurationProperty("EventLogName", DefaultValue = "Application", IsRequired = false)]
+        public string EventLogName
+        {
+            get { return (string)this["EventLogName"]; }
+            set { this["EventLogName"] = value; }
+        }
+
+        /// <summary>
+        /// Directory on local host for the daily log files.
+        /// </summary>
+        [System.Configuration.ConfigurationProperty("LogPath", DefaultValue = @"C:\Renvetec\Logs", IsRequired = false)]
+        public string LogPath
+        {
+            get { return (string)this["LogPath"]; }
+            set { this["LogPath"] = value; }
+        }
+
+        /// <summary>
+        /// Days a log file is kept before ClearLogs deletes it.
+        /// </summary>
+        [System.Configuration.ConfigurationProperty("LogAge", DefaultValue = "30", IsRequired = false)]
+        [System.Configuration.IntegerValidator(MaxValue = int.MaxValue, MinValue = 0, ExcludeRange = false)]
+        public int LogAge
+        {
+            get { return (int)this["LogAge"]; }
+            set { this["LogAge"] = value; }
+        }
+
+        [System.Configuration.ConfigurationProperty("Tracing", DefaultValue = false, IsRequired = false)]
+        public bool Tracing
+        {
+            get { return (bool)this["Tracing"]; }
+            set { this["Tracing"] = value; }
+        }
+    }
+
+    public class MonitoringSettings : System.Configuration.ConfigurationElement
+    {
+        /// <summary>
+        /// Seconds between the end of one pass and the start of the next.
+        /// </summary>
+        [System.Configuration.ConfigurationProperty("Interval", DefaultValue = "60", IsRequired = false)]
+        [System.Configuration.IntegerValidator(MaxValue = int.MaxValue, MinValue = 1, ExcludeRange = false)]
+        public int Interval
+        {
+            get { return (int)this["Interval"]; }
+            set { this["Interval"] = value; }
+        }
+    }
+
+    /// <summary>
+    /// Partner host settings; HostURL is a ServerEnum index or a Renvetec host name in SFTP mode and
+    /// the API's base address in API mode.
+    /// </summary>
+    public class ServerSettings : System.Configuration.ConfigurationElement
+    {
+        [System.Configuration.ConfigurationProperty("HostURL", DefaultValue = "0", IsRequired = false)]
+        public string HostURL
+        {
+            get { return (string)this["HostURL"]; }
+            set { this["HostURL"] = value; }
+        }
+
+        [System.Configuration.ConfigurationProperty("ServerPort", DefaultValue = "22", IsRequired = false)]
+        [System.Configuration.IntegerValidator(MaxValue = 65535, MinValue = 1, ExcludeRange = false)]
+        public int ServerPort
+        {
+            get { return (int)this["ServerPort"]; }
+            set { this["ServerPort"] = value; }
+        }
+
+        /// <summary>
+        /// Connection attempts after the first one.
+        /// </summary>
+        [System.Configuration.ConfigurationProperty("ConnectRetry", DefaultValue = "3", IsRequired = false)]
+        [System.Configuration.IntegerValidator(MaxValue = int.MaxValue, MinValue = 0, ExcludeRange = false)]
+        public int ConnectRetry
+        {
+            get { return (int)this["ConnectRetry"]; }
+            set { this["ConnectRetry"] = value; }
+        }
+
+        [System.Configuration.ConfigurationProperty("ActiveConnection", DefaultValue = false, IsRequired = false)]
+        public bool ActiveConnection
+        {
+            get { return (bool)this["ActiveConnection"]; }
+            set { this["ActiveConnection"] = value; }
+        }
+
+        [System.Configuration.ConfigurationProperty("UserName", DefaultValue = "", IsRequired = false)]
+        public string UserName
+        {
+            get { return (string)this["UserName"]; }
+            set { this["UserName"] = value; }
+        }
+
+        [System.Configuration.ConfigurationProperty("Password", DefaultValue = "", IsRequired = false)]
+        public string Password
+        {
+            get { return (string)this["Password"]; }
+            set { this["Password"] = value; }
+        }
+
+        [System.Configuration.ConfigurationProperty("KnownHostsFile", DefaultValue = "", IsRequired = false)]
+        public string KnownHostsFile
+        {
+            get { return (string)this["KnownHostsFile"]; }
+            set { this["KnownHostsFile"] = value; }
+        }
+
+        [System.Configuration.ConfigurationProperty("HostKey", DefaultValue = "", IsRequired = false)]
+        public string HostKey
+        {
+            get { return (string)this["HostKey"]; }
+            set { this["HostKey"] = value; }
+        }
+
+        /// <summary>
+        /// Client private key file; used only together with Passphrase.
+        /// </summary>
+        [System.Configuration.ConfigurationProperty("ClientKey", DefaultValue = "", IsRequired = false)]
+        public string ClientKey
+        {
+            get { return (string)this["ClientKey"]; }
+            set { this["ClientKey"] = value; }
+        }
+
+        [System.Configuration.ConfigurationProperty("Passphrase", DefaultValue = "", IsRequired = false)]
+        public string Passphrase
+        {
+            get { return (string)this["Passphrase"]; }
+            set { this["Passphrase"] = value; }
+        }
+    }
+
 }

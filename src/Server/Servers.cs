@@ -12,7 +12,9 @@ namespace AlvaRen.Server
             SFTP_RENVETEC_CA,
             CCI_STAGE,
             CCI_PROD,
-            TEST
+            TEST,
+            SFTP_PELMENIX_US,
+            SFTP_RENVETEC_US
         }
 
         #region Server List

@@ -105,7 +105,7 @@ namespace AlvaRen.Utils
                 {
                     // With updateDest the name gets a timestamp suffix whenever a file of that
                     // name already exists, so archiving never replaces earlier copies.
-                    var destFile = destPath + "\\" + (updateDest ? UpdateFileName(_log, destPath, Path.GetFileName(srcFile), File.Exists) : Path.GetFileName(srcFile));
+                    var destFile = destPath + Path.DirectorySeparatorChar + (updateDest ? UpdateFileName(_log, destPath, Path.GetFileName(srcFile), File.Exists) : Path.GetFileName(srcFile));
 
                     // A move is used only when the source is removed, the name was made unique and
                     // overwriting is off; every other combination copies and then optionally

@@ -17,7 +17,7 @@ namespace AlvaRen.Utils
         #region Constants and Properties
 
         private const string _date_format = "yyyy-MM-dd";
-        private const string _time_format = "hh:mm:ss.ffff";
+        private const string _time_format = "HH:mm:ss.ffff";
 
         protected Config.IConfigSettings _cnfg { get; }
 
@@ -145,18 +145,17 @@ namespace AlvaRen.Utils
                 // Outside a task the id from the previous call is reused.
                 if (Task.CurrentId.HasValue) { m_eId = Task.CurrentId.Value; }
 
-                // Calls string.Format with no arguments, so a message containing a brace throws,
-                // and the entry is then reported through ErrorEventLog.
-                string eMsg = string.Format(msg ?? "");
+                // The message is written as it is given, braces included.
+                string eMsg = msg ?? "";
 
                 // Example line: "3 , Information , 2024-01-05 , 02:15:07.1234 , Start , Created:
-                // Logging"; the time uses a 12-hour clock with no AM/PM marker.
-                string lMsg = string.Format(string.Format("{0} , {1} , {2} , {3} , {4}",
+                // Logging"; the time uses the 24-hour clock.
+                string lMsg = string.Format("{0} , {1} , {2} , {3} , {4}",
                     m_eId,
                     lvl,
                     DateTime.Now.ToString(_date_format),
                     DateTime.Now.ToString(_time_format),
-                    eMsg));
+                    eMsg);
 
                 _eLog.WriteEntry(eMsg, lvl, m_eId);
                 WriteLine(lMsg);
@@ -260,7 +259,7 @@ namespace AlvaRen.Utils
 
                 // One file per calendar day, for example log_2024-01-05.txt, which ClearLogs finds
                 // through its "*.txt" pattern.
-                var path = _cnfg.LogSettings.LogPath + "\\" + "log" + "_" + DateTime.Now.ToString(_date_format) + ".txt";
+                var path = _cnfg.LogSettings.LogPath + Path.DirectorySeparatorChar + "log" + "_" + DateTime.Now.ToString(_date_format) + ".txt";
 
                 // Static lock so every instance appends in turn to the shared daily file.
                 _rwLock.AcquireWriterLock(int.MaxValue);
@@ -273,9 +272,8 @@ namespace AlvaRen.Utils
             }
             finally
             {
-                // If an exception occurs before the lock is taken, this release throws
-                // ApplicationException from finally.
-                _rwLock.ReleaseWriterLock();
+                // Released only when it was taken, so a failure before the lock adds no second error.
+                if (_rwLock.IsWriterLockHeld) { _rwLock.ReleaseWriterLock(); }
             }
         }
 

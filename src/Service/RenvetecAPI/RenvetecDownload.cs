@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using System.Reflection;
 using System.Net.Http;
 using System.Diagnostics;
+using System.IO;
 
 namespace AlvaRen.Service.RenvetecAPI
 {
@@ -36,10 +37,11 @@ namespace AlvaRen.Service.RenvetecAPI
             try
             {
                 _log.Trace(MethodBase.GetCurrentMethod(), "Entering: " + MethodBase.GetCurrentMethod().Name);
-                HttpResponseMessage response = _client.GetAsync(string.Format("/File/Download?FileID={0}", "121214693")).GetAwaiter().GetResult();
+                HttpResponseMessage response = _client.GetAsync(string.Format("/File/Download?FileID={0}", path)).GetAwaiter().GetResult();
                 var result = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
                 _log.Log(response.StatusCode.ToString(), EventLogEntryType.Information);
                 _success = response.IsSuccessStatusCode;
+                if (_success) { Stage(response, result); }
                 _log.Trace(MethodBase.GetCurrentMethod(), "Leaving: " + MethodBase.GetCurrentMethod().Name);
             }
             catch (Exception e)
@@ -57,10 +59,11 @@ namespace AlvaRen.Service.RenvetecAPI
                 _log.Trace(MethodBase.GetCurrentMethod(), "Entering: GetAsync");
                 _log.Trace(MethodBase.GetCurrentMethod(), "Downloading: GetAsync: STAGING");                     
                 _log.Trace(MethodBase.GetCurrentMethod(), "Downloading: GetAsync: PROD");
-                HttpResponseMessage response = await _client.GetAsync(string.Format("/File/Download?FileID={0}", "121214693"));
+                HttpResponseMessage response = await _client.GetAsync(string.Format("/File/Download?FileID={0}", path));
                 var result = await response.Content.ReadAsByteArrayAsync();                
                 _log.Log(response.StatusCode.ToString(), EventLogEntryType.Information);
                 _success = response.IsSuccessStatusCode;
+                if (_success) { Stage(response, result); }
                 _log.Trace(MethodBase.GetCurrentMethod(), "Leaving: GetAsync");
             }
             catch (Exception e)
@@ -68,6 +71,15 @@ namespace AlvaRen.Service.RenvetecAPI
                 _log.LogError(MethodBase.GetCurrentMethod(), e);
             }
             return _success;
+        }
+
+        /// <summary>
+        /// Writes the answer into StageDir under the name its Content-Disposition gives.
+        /// </summary>
+        private void Stage(HttpResponseMessage response, byte[] result)
+        {
+            string _name = Path.GetFileName(response.Content.Headers.ContentDisposition.FileName.Trim('"'));
+            File.WriteAllBytes(Path.Combine(_cnfg.DirSettings.StageDir, _name), result);
         }
     }
 }

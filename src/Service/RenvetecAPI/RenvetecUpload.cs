@@ -42,8 +42,8 @@ namespace AlvaRen.Service.RenvetecAPI
                 MultipartFormDataContent form = new MultipartFormDataContent();
                 StringContent content = new StringContent("TESTUSER");
                 form.Add(content, "DataSource");
-                var stream = new StreamContent(File.OpenRead(@"c:\inst\test_file.txt"));
-                form.Add(stream, "File", "test_file.txt");                    
+                var stream = new StreamContent(File.OpenRead(f.File.FullName));
+                form.Add(stream, "File", Path.GetFileName(f.File.FullName));                    
                 HttpResponseMessage response = _client.PostAsync("/File/Upload", form).GetAwaiter().GetResult();                                                            
                 var result = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
                 _log.Log(response.StatusCode.ToString(), EventLogEntryType.Information);

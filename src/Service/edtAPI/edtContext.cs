@@ -137,7 +137,7 @@ namespace AlvaRen.Service.edtAPI
                 
                 if (_cnfg.LogSettings.Tracing && Directory.Exists(_cnfg.LogSettings.LogPath))
                 {
-                    FTPConnection.LogFile = _cnfg.LogSettings.LogPath + @"\edtLog_" + DateTime.Now.ToString("yyyy-MM-dd") + @".txt";
+                    FTPConnection.LogFile = _cnfg.LogSettings.LogPath + Path.DirectorySeparatorChar + "edtLog_" + DateTime.Now.ToString("yyyy-MM-dd") + @".txt";
                     FTPConnection.LogLevel = EnterpriseDT.Util.Debug.LogLevel.Information;
                 }
 
