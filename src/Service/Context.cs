@@ -47,20 +47,12 @@ namespace AlvaRen.Service
 
         public Task<bool> PostAsync() => RunAsync(MethodBase.GetCurrentMethod(), _upload.PostAsync);
 
+        /// <summary>
+        /// The sync pass runs through RunAsync on a completed task, so it never leaves this thread.
+        /// </summary>
         private bool Run(MethodBase mthd, Func<bool> pass)
         {
-            try
-            {
-                _log.Trace(mthd, "Entering: " + mthd.Name);
-                bool _success = (IsConnected || Connect()) && pass();
-                _log.Trace(mthd, "Leaving: " + mthd.Name);
-                return _success;
-            }
-            catch (Exception e)
-            {
-                _log.LogError(mthd, e);
-                return false;
-            }
+            return RunAsync(mthd, () => Task.FromResult(pass())).GetAwaiter().GetResult();
         }
 
         private async Task<bool> RunAsync(MethodBase mthd, Func<Task<bool>> pass)
