@@ -48,8 +48,7 @@ namespace AlvaRen.Server
             }
             else if (str.ToUpper().Contains("RENVETEC."))
             {
-                // Lookup compares the exact string case-sensitively, so "SFTP.RENVETEC.COM" passes
-                // the check but returns a default pair.
+                // Lookup ignores case, as the check above does, so "SFTP.RENVETEC.COM" finds its pair.
                 rtn = GetBy(str);
             }
             else
@@ -73,7 +72,7 @@ namespace AlvaRen.Server
 
         public static KeyValuePair<ServerEnum, string> GetBy(string val)
         {
-            return Servers.ServerAddress.FirstOrDefault(x => x.Value == val);
+            return Servers.ServerAddress.FirstOrDefault(x => string.Equals(x.Value, val, StringComparison.OrdinalIgnoreCase));
         }
         #endregion
     }

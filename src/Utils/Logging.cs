@@ -142,8 +142,10 @@ namespace AlvaRen.Utils
         {
             try
             {
-                // Outside a task the id from the previous call is reused.
+                // Outside a task the id from the previous call is reused; the local keeps this
+                // entry's id from being changed by a task logging at the same time.
                 if (Task.CurrentId.HasValue) { m_eId = Task.CurrentId.Value; }
+                int eId = Task.CurrentId ?? m_eId;
 
                 // The message is written as it is given, braces included.
                 string eMsg = msg ?? "";
@@ -151,13 +153,13 @@ namespace AlvaRen.Utils
                 // Example line: "3 , Information , 2024-01-05 , 02:15:07.1234 , Start , Created:
                 // Logging"; the time uses the 24-hour clock.
                 string lMsg = string.Format("{0} , {1} , {2} , {3} , {4}",
-                    m_eId,
+                    eId,
                     lvl,
                     DateTime.Now.ToString(_date_format),
                     DateTime.Now.ToString(_time_format),
                     eMsg);
 
-                _eLog.WriteEntry(eMsg, lvl, m_eId);
+                _eLog.WriteEntry(eMsg, lvl, eId);
                 WriteLine(lMsg);
             }
             catch (Exception ex)

@@ -1,7 +1,8 @@
 // Stand-in for EnterpriseDT's SFTP library (a paid product that no package registry serves).
 // It holds only the members that AlvaRen calls. The licence check stays in force: no licence server
 // can be reached here, so Connect always refuses, whatever LicenseOwner and LicenseKey say, and the
-// transfer members fail as they do on a connection that is not open. No SSH is written behind it.
+// transfer members fail as they do on a connection that is not open; a disposed connection can't be
+// connected again. No SSH is written behind it.
 using System;
 using System.Collections.Generic;
 
@@ -45,7 +46,7 @@ namespace EnterpriseDT.Net.Ftp
 
     public enum FTPConnectMode { ACTIVE, PASV }
 
-    public enum SecureFTPServerValidationType { None, Automatic }
+    public enum SecureFTPServerValidationType { Automatic }
 
     public class FTPException : Exception
     {
@@ -81,7 +82,13 @@ namespace EnterpriseDT.Net.Ftp
 
         public void Close() => IsConnected = false;
 
-        public void Dispose() => Close();
+        protected bool Disposed { get; private set; }
+
+        public void Dispose()
+        {
+            Close();
+            Disposed = true;
+        }
 
         public bool Exists(string remoteFile) => NotOpen<bool>();
 
@@ -116,6 +123,7 @@ namespace EnterpriseDT.Net.Ftp
 
         public void Connect()
         {
+            if (Disposed) { throw new ObjectDisposedException(GetType().Name); }
             throw new FTPException(string.Format("Licence check failed for '{0}': the licence could not be verified", LicenseOwner));
         }
     }

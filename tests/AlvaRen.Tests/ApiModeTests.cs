@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
 using AlvaRen.Config;
 using AlvaRen.Service;
 using AlvaRen.Service.RenvetecAPI;
@@ -66,6 +68,18 @@ namespace AlvaRen.Tests
 
             Assert.True(archived);
             Assert.Equal("async upload", File.ReadAllText(Stored("async.edi")));
+        }
+
+        [Fact]
+        public async Task FailedAsyncUploadLeavesTheFileNotBusy()
+        {
+            var cnfg = Config();
+            var missing = new sftpFile(Path.Combine(cnfg.DirSettings.InboundDir, "missing.edi"));
+            var upload = new RenvetecUpload(cnfg, new Logging(cnfg), new HttpClient { BaseAddress = new Uri(_api.Url) });
+
+            Assert.False(await upload.UploadAsync(missing));
+
+            Assert.False(missing.IsBusy);
         }
 
         [Fact]

@@ -39,16 +39,20 @@ namespace AlvaRen.Service.RenvetecAPI
                 _log.Trace(MethodBase.GetCurrentMethod(), "Entering: " + MethodBase.GetCurrentMethod().Name);                
 
                 _log.Trace(MethodBase.GetCurrentMethod(), string.Format("Uploading {0}", f));                    
-                MultipartFormDataContent form = new MultipartFormDataContent();
-                StringContent content = new StringContent("TESTUSER");
-                form.Add(content, "DataSource");
-                var stream = new StreamContent(File.OpenRead(f.File.FullName));
-                form.Add(stream, "File", Path.GetFileName(f.File.FullName));                    
-                HttpResponseMessage response = _client.PostAsync("/File/Upload", form).GetAwaiter().GetResult();                                                            
-                var result = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
-                _log.Log(response.StatusCode.ToString(), EventLogEntryType.Information);
+                using (MultipartFormDataContent form = new MultipartFormDataContent())
+                {
+                    StringContent content = new StringContent("TESTUSER");
+                    form.Add(content, "DataSource");
+                    var stream = new StreamContent(File.OpenRead(f.File.FullName));
+                    form.Add(stream, "File", Path.GetFileName(f.File.FullName));                    
+                    using (HttpResponseMessage response = _client.PostAsync("/File/Upload", form).GetAwaiter().GetResult())
+                    {
+                        var result = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+                        _log.Log(response.StatusCode.ToString(), EventLogEntryType.Information);
 
-                _success = response.IsSuccessStatusCode;                                
+                        _success = response.IsSuccessStatusCode;                                
+                    }
+                }
 
                 _log.Trace(MethodBase.GetCurrentMethod(), "Leaving: " + MethodBase.GetCurrentMethod().Name);                                 
             }
@@ -71,25 +75,31 @@ namespace AlvaRen.Service.RenvetecAPI
                 f.IsBusy = true;
                 _log.Trace(MethodBase.GetCurrentMethod(), string.Format("Uploading {0}", f));
                               
-                MultipartFormDataContent form = new MultipartFormDataContent();
-                StringContent content = new StringContent("TESTUSER");
-                form.Add(content, "DataSource");
-                var stream = new StreamContent(File.OpenRead(f.File.FullName));
-                form.Add(stream, "File", Path.GetFileName(f.File.FullName));   
+                using (MultipartFormDataContent form = new MultipartFormDataContent())
+                {
+                    StringContent content = new StringContent("TESTUSER");
+                    form.Add(content, "DataSource");
+                    var stream = new StreamContent(File.OpenRead(f.File.FullName));
+                    form.Add(stream, "File", Path.GetFileName(f.File.FullName));   
 
-                HttpResponseMessage response = await _client.PostAsync(requestUri: "/File/Upload", content: form);
-                
-                string resultContent = await response.Content.ReadAsStringAsync();                
-                _log.Log(response.StatusCode.ToString(), EventLogEntryType.Information);
+                    using (HttpResponseMessage response = await _client.PostAsync(requestUri: "/File/Upload", content: form))
+                    {
+                        string resultContent = await response.Content.ReadAsStringAsync();                
+                        _log.Log(response.StatusCode.ToString(), EventLogEntryType.Information);
 
-                _success = response.IsSuccessStatusCode;                
+                        _success = response.IsSuccessStatusCode;                
+                    }
+                }
 
-                f.IsBusy = false;
                 _log.Trace(MethodBase.GetCurrentMethod(), "Leaving: " + MethodBase.GetCurrentMethod().Name);                                                                    
             }
             catch (Exception e) 
             {                
                 _log.LogError(MethodBase.GetCurrentMethod(), e);
+            }
+            finally
+            {
+                f.IsBusy = false;
             }
             return _success;
         }

@@ -65,9 +65,8 @@ namespace AlvaRen.Service.edtAPI
                     }
                     catch (Exception e)
                     {                        
-                        _log.Trace(MethodBase.GetCurrentMethod(), "Close and Disposing Connection: " + e.Message);
+                        _log.Trace(MethodBase.GetCurrentMethod(), "Closing Connection: " + e.Message);
                         _sftpConnection.Close();
-                        _sftpConnection.Dispose();
 
                         if (e is SFTPAuthenticationException) 
                         {
@@ -194,7 +193,7 @@ namespace AlvaRen.Service.edtAPI
                 }
                 else
                 {
-                    _sftpConnection.ServerValidation = SecureFTPServerValidationType.None;
+                    _sftpConnection.ServerValidation = SecureFTPServerValidationType.Automatic;
                 }
 
                 _log.Trace(MethodBase.GetCurrentMethod(), "Set Server validation");

@@ -43,13 +43,16 @@ namespace AlvaRen.Service.edtAPI
                 string _name = _cnfg.DirSettings.Overwrite ? f.File.Name : FileUtils.UpdateFileName(_log, _dir, f.File.Name, _sftpConnection.Exists);
                 _sftpConnection.UploadFile(f.File.FullName, _dir + "/" + _name);
                 _success = true;
-                f.IsBusy = false;
 
                 _log.Trace(MethodBase.GetCurrentMethod(), "Leaving: " + MethodBase.GetCurrentMethod().Name);
             }
             catch (Exception e)
             {
                 _log.LogError(MethodBase.GetCurrentMethod(), e);
+            }
+            finally
+            {
+                f.IsBusy = false;
             }
             return _success;
         }
