@@ -28,7 +28,7 @@ namespace AlvaRen.Service
             _cnfg = cnfg;
             _log = log;
 
-            _context = cnfg.AppSettings.API ? (IContext)new RenvetecContext(cnfg, log) : new edtContext(cnfg, log);
+            _context = cnfg.AppSettings.API ? new RenvetecContext(cnfg, log) : new edtContext(cnfg, log);
             _monitoring = new Monitoring(cnfg, log) { Handler = Handler, HandlerAsync = HandlerAsync };
         }
 

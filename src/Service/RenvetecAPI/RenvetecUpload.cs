@@ -47,7 +47,6 @@ namespace AlvaRen.Service.RenvetecAPI
                     form.Add(stream, "File", Path.GetFileName(f.File.FullName));                    
                     using (HttpResponseMessage response = _client.PostAsync("/File/Upload", form).GetAwaiter().GetResult())
                     {
-                        var result = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
                         _log.Log(response.StatusCode.ToString(), EventLogEntryType.Information);
 
                         _success = response.IsSuccessStatusCode;                                
@@ -84,7 +83,6 @@ namespace AlvaRen.Service.RenvetecAPI
 
                     using (HttpResponseMessage response = await _client.PostAsync(requestUri: "/File/Upload", content: form))
                     {
-                        string resultContent = await response.Content.ReadAsStringAsync();                
                         _log.Log(response.StatusCode.ToString(), EventLogEntryType.Information);
 
                         _success = response.IsSuccessStatusCode;                
